@@ -1,0 +1,48 @@
+using Solroto.Base;
+using Solroto.Physics;
+using Microsoft.Xna.Framework;
+
+namespace Solroto.Gameplay
+{
+    public class DeStructure : Structure, IDamageable
+    {
+        int life = 30;
+        public DeStructure(string modelName, GameState gameState) : base (modelName, gameState)
+        {
+
+        }
+        protected DeStructure(DeStructure thing)
+            : base((Structure)thing)
+        {
+
+        }
+        public override object Clone()
+        {
+            return new DeStructure(this);
+        }
+        public override string ToString()
+        {
+            return "DeStructure";
+        }
+        public void Damage(int amount, DamageType type)
+        {
+            // Only explosive, crushing and drill damage lowers life; other types still reach the
+            // death check.
+            if (type == DamageType.Explosive || type == DamageType.Crushing || type == DamageType.Drill)
+                life -= amount;
+            // Starting at 30, 30 explosive damage removes it; a later hit at zero or less spawns
+            // the effects again.
+            if (life <= 0)
+            {
+                gameState.EffectsManager.Explosion(position, 16);
+                BaseGame.SoundManager.PlaySoundOnce("explosion1");
+                gameState.QuickRemove(this);
+            }
+        }
+        public int Life
+        {
+            get { return life; }
+            set { life = value; }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace Solroto.Graphics
+{
+    /// <summary>
+    /// How the acceleration is applied.
+    /// </summary>
+    public enum AccelMode
+    {
+        Normal,
+        InverseVelocity,
+    }
+}

@@ -1,0 +1,11 @@
+namespace Solroto.Graphics
+{
+    /// <summary>
+    /// How sprites are blended when drawn.
+    /// </summary>
+    public enum BlendMode
+    {
+        Alpha,
+        Additive,
+    }
+}

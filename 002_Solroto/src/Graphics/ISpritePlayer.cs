@@ -1,0 +1,9 @@
+using Solroto.Base;
+
+namespace Solroto.Graphics
+{
+    public interface ISpritePlayer
+    {
+        AnimatedSpritePlayer SpritePlayer { get; }
+    }
+}
