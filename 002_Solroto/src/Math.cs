@@ -5,7 +5,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using Microsoft.Xna.Framework;
 
-namespace Solroto
+namespace Solroto.Physics
 {
     /// <summary>
     /// Because this class is named Math, every call to the base library version inside it is
@@ -18,6 +18,15 @@ namespace Solroto
         /// the segment/box axis tests.
         /// </summary>
         private const float EPSILON = 0.0001f;
+
+        /// <summary>
+        /// What the intersection tests return: 0 for no contact, 1 for a hit.
+        /// </summary>
+        public static class IntersectionType
+        {
+            public const int NONE = 0;
+            public const int PLANAR = 1;
+        }
 
         /// <summary>
         /// Lets the slab loops index X, Y and Z as 0, 1 and 2.
@@ -61,10 +70,10 @@ namespace Solroto
         /// <param name="point">the origin of the Plane</param>
         /// <param name="normal">the direction of the Plane</param>
         /// <returns></returns>
-        public static Plane PlaneFromPointNormal(Vector3 point, Vector3 normal) {
+        public static Microsoft.Xna.Framework.Plane PlaneFromPointNormal(Vector3 point, Vector3 normal) {
             // XNA planes satisfy Dot(N, x) + D = 0, so D = -Dot(point, normal); point (0,5,0) with
             // normal (0,1,0) gives D = -5. The normal is not normalized here.
-            Plane plane = new Plane(normal.X, normal.Y, normal.Z, -Vector3.Dot(point, normal));
+            Microsoft.Xna.Framework.Plane plane = new Microsoft.Xna.Framework.Plane(normal.X, normal.Y, normal.Z, -Vector3.Dot(point, normal));
             return plane;
         }
 
@@ -665,7 +674,7 @@ namespace Solroto
             return 1;
         }
 
-        public static int IntersectMovingAABBPlane(BoundingBox box, Vector3 v, Plane p, out float? t) {
+        public static int IntersectMovingAABBPlane(BoundingBox box, Vector3 v, Microsoft.Xna.Framework.Plane p, out float? t) {
             t = null;
             return 0;
         }
@@ -677,7 +686,7 @@ namespace Solroto
         /// <param name="v">The direction of the line</param>
         /// <param name="p">The plane to detect against</param>
         /// <returns></returns>
-        public static int IntersectMovingSpherePlane(BoundingSphere s, Vector3 v, Plane p, out float? t, out Vector3? q) {
+        public static int IntersectMovingSpherePlane(BoundingSphere s, Vector3 v, Microsoft.Xna.Framework.Plane p, out float? t, out Vector3? q) {
             t = null;
             q = null;
 

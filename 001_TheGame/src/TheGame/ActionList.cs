@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
+using Solroto;
 using Solroto.Graphics;
 using Solroto.Gameplay;
 using Solroto.Base;

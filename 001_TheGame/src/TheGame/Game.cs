@@ -82,14 +82,14 @@ namespace TheGame
 
         private static int process_soldiers(Solroto.Gameplay.Simulation sim)
         {
-            // Counts enemies still alive at level end; enemies in the Dying state are not counted
+            // Counts enemies still alive at level end; enemies in the Dead state are not counted
             // as surviving soldiers.
             IList<Enemy> enemies = sim.GatherObjects<Enemy>();
             int soldiers = 0;
 
             for (int i = 0; i < enemies.Count; i++)
             {
-                if (enemies[i].AIState != Enemy.EnemyState.Dying)
+                if (enemies[i].AIState != Enemy.EnemyState.Dead)
                     soldiers++;
             }
 
@@ -139,31 +139,30 @@ namespace TheGame
         {
             switch (endType)
             {
-                // Death returns early: no soldier tally and no next level, only the game-over
+                // A loss to the boss returns early: no soldier tally and no next level, only the game-over
                 // state on top of the stack.
-                case Global.EndType.Death:
+                case Global.EndType.LostToBoss:
                     {
                         BaseGame.PushState<GameOver>();
                         return;
                     }
 
-                case Global.EndType.NoBot:
-                case Global.EndType.SoldiersTarget:
+                case Global.EndType.TimeUp:
                     {
                         BaseGame.SoundManager.PlaySoundOnce("fail");
                         break;
                     }
 
-                case Global.EndType.Flawless:
+                case Global.EndType.HitSwitch:
                     BaseGame.SoundManager.PlaySoundOnce("victory");
                     break;
 
-                // A boss win grades the current level S, carries the soldier count forward and
+                // A boss win grades the current level BossDefeated, carries the soldier count forward and
                 // unlocks the next level before the stack is unwound.
-                case Global.EndType.Boss:
+                case Global.EndType.KilledBoss:
                     {
                         ScoreManager.ScoreInfo score = ScoreManager.GetScoreInfo(Global.CurrentScene.Filename);
-                        score.Grade = Grade.S;
+                        score.Grade = Grade.BossDefeated;
                         PropagateSoldierCount(Global.CurrentScene, Global.SoldierCount);
 
                         if (Global.CurrentScene.NextLevel != "NULL")
@@ -189,8 +188,8 @@ namespace TheGame
                 Simulation sim = current as Simulation;
                 int soldiers = process_soldiers(sim);
 
-                // A NoBot ending adds one to the surviving soldiers.
-                if (endType == Global.EndType.NoBot)
+                // A TimeUp ending adds one to the surviving soldiers.
+                if (endType == Global.EndType.TimeUp)
                     soldiers++;
 
                 // LevelEnd is built from sim before its objects are cleared, so it must be created
@@ -206,12 +205,12 @@ namespace TheGame
             // Only a BossFight reaches this point, so a boss goes straight to the next level with
             // no LevelEnd screen.
             LaunchLevel(Global.CurrentScene.NextLevel,
-                Solroto.Gameplay.Level.TransitionType.Start);
+                Solroto.Gameplay.Level.TransitionType.None);
         }
 
         public static void ResetCurrentLevel()
         {
-            LaunchLevel(Global.CurrentScene.Filename, Solroto.Gameplay.Level.TransitionType.Start);
+            LaunchLevel(Global.CurrentScene.Filename, Solroto.Gameplay.Level.TransitionType.None);
         }
 
         private static void BeatTheGame()
@@ -263,19 +262,19 @@ namespace TheGame
             Global.SoldierCount = ScoreManager.GetScoreInfo(level).Soldiers;
             GameState ls = null;
 
-            if (l.LevelType == LevelType.Simulation)
+            if (l.LevelType == LevelType.Normal)
             {
                 ls = new Simulation(l, transition);
                 Global.SoldersToKill = 0;
             }
-            else if (l.LevelType == LevelType.Boss)
+            else if (l.LevelType == LevelType.BossFight)
             {
                 ls = new BossFight(l);
                 // Simulations start the kill target at 0; boss fights use 999.
                 Global.SoldersToKill = 999;
             }
 
-            // ls stays null for any level type other than Simulation or Boss, and this call then
+            // ls stays null for any level type other than Normal or BossFight, and this call then
             // throws.
             ls.Initialize();
             GameStateManager.Push(ls);

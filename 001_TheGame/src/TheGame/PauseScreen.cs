@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 
 using Solroto;
 using Solroto.Base;
-using Solroto.Base.CoreServices.Loader;
 using Solroto.Gameplay;
 using Solroto.Graphics;
 

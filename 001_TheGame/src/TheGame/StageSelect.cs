@@ -404,10 +404,10 @@ namespace TheGame
       if (info.Unlocked)
       { 
         // draw the check mark or letter grade                
-        if (info.Grade == Grade.Perfect)
+        if (info.Grade == Grade.BossDefeated)
           SpriteManager.EnqueueSprite(checkTexture, node.GradePosition, this.color);
         else
-          if (info.Grade != Grade.None)
+          if (info.Grade != Grade.NotPlayed)
             SpriteManager.EnqueueSprite(gradeLetters.Texture, gradeLetters.Frames[(int)info.Grade].Rectangle, node.GradePosition, this.color);
 
         // if at least 1, draw soldier count
@@ -601,7 +601,7 @@ namespace TheGame
       // Locked levels ignore the press: no launch and no fade-out.
       if (Game1.ScoreManager.GetScoreInfo(lvl).Unlocked)
       {
-        Global.LaunchLevel(lvl, Level.TransitionType.FadeToWhite);
+        Global.LaunchLevel(lvl, Level.TransitionType.Fade);
         // Starting the fade-out is what lets Update unwind the stack back to the title screen.
         State = MenuState.FadingOut;          
       }

@@ -140,7 +140,7 @@ namespace TheGame
         {
             if (pendingNewGame)
             {
-                if (newGamePopup.Result == ConfirmNewGame.Selection.Yes)
+                if (newGamePopup.Result == DialogResult.Ok)
                 {
                     // reset the scores and len the player pick a mission
                     Game1.ScoreManager.ResetScores();

@@ -4,6 +4,7 @@ using Solroto.Graphics;
 using Solroto.Gamestates;
 using Solroto.Base;
 using Solroto.Physics;
+using Math = System.Math;
 
 namespace Solroto.Gameplay
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Solroto.Physics;
+using Math = System.Math;
 using Solroto.Base;
 
 namespace Solroto.Gameplay
@@ -87,7 +88,7 @@ namespace Solroto.Gameplay
 
         public CollidableType CollidableType()
         {
-            return CollidableType.None;
+            return Physics.CollidableType.None;
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace Solroto.Gameplay
 
         public CollidableType CollidableType()
         {
-            return CollidableType.StaticPlane;
+            return Physics.CollidableType.StaticPlane;
         }
 
         public override string ToString()

@@ -23,15 +23,15 @@ namespace Solroto.Gameplay
         static Node()
         {
             ActionSprites = new string[9];
-            ActionSprites[(int)NodeType.Water] = "boost_256x256";
-            ActionSprites[(int)NodeType.Invalid] = "rocket_256x256";
-            ActionSprites[(int)NodeType.RocketA] = "rocket_256x256";
-            ActionSprites[(int)NodeType.RocketB] = "rocket_256x256";
-            ActionSprites[(int)NodeType.RocketC] = "rocket_256x256";
-            ActionSprites[(int)NodeType.RocketD] = "rocket_256x256";
-            ActionSprites[(int)NodeType.RocketE] = "rocket_256x256";
-            ActionSprites[(int)NodeType.RocketF] = "rocket_256x256";
-            ActionSprites[(int)NodeType.RocketG] = "rocket_256x256";
+            ActionSprites[(int)NodeType.Boost] = "boost_256x256";
+            ActionSprites[(int)NodeType.Water] = "rocket_256x256";
+            ActionSprites[(int)NodeType.Rocket] = "rocket_256x256";
+            ActionSprites[(int)NodeType.Decoy] = "rocket_256x256";
+            ActionSprites[(int)NodeType.Dash] = "rocket_256x256";
+            ActionSprites[(int)NodeType.Drill] = "rocket_256x256";
+            ActionSprites[(int)NodeType.Wind] = "rocket_256x256";
+            ActionSprites[(int)NodeType.Gravity] = "rocket_256x256";
+            ActionSprites[(int)NodeType.Grenade] = "rocket_256x256";
 
             // Computed once in the static constructor, so it uses the back buffer size at first
             // use and does not follow later resizes.
@@ -143,7 +143,7 @@ namespace Solroto.Gameplay
                 // it 128 px each way.
                 Vector2 t = BaseGame.GraphicsManager.ProjectVector(player.Position, player.WorldMatrix);
                 Point location = new Point((int)t.X - 128, (int)t.Y - 128);
-                (gameState as ISpritePlayer).SpritePlayer.PlaySprite(ActionSprites[(int)NodeType], location);
+                (gameState as ISpritePlayer).SpritePlayer.PlaySprite(ActionSprites[(int)NodeType], location, false);
 
                 // Both the physics manager and the game state are frozen while the player
                 // transitions. Ready must later unfreeze both using the stored pm.

@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Solroto.Base;
 using Solroto.Gamestates;
 using Solroto.Physics;
+using Math = System.Math;
 
 #endregion
 
@@ -243,7 +244,7 @@ namespace Solroto.Gameplay
             // Get dest.
             Rectangle dest = new Rectangle(CHARGE_BAR_LOC.X, CHARGE_BAR_LOC.Y, width, height);
 
-            spriteManager.EnqueueSprite(chargeBar, origin, dest);
+            spriteManager.EnqueueSprite(chargeBar, origin, dest, null);
         }
 
         // Render a ghost image.

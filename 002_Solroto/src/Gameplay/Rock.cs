@@ -2,6 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 
 using Solroto.Physics;
+using Math = System.Math;
 
 namespace Solroto.Gameplay
 {

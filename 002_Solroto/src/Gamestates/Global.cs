@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Content;
 
 
 using Solroto.Physics;
+using Math = System.Math;
 
 using Solroto.Graphics;
 using Solroto.Utility;

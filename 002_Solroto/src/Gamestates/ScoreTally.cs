@@ -17,6 +17,7 @@ namespace Solroto.Gamestates
 		[Flags]
 		public enum SuppressFlags
 		{
+			None = 0x0,
 			DrawTime = 0x1,
 		}
 

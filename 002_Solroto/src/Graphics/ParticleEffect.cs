@@ -226,7 +226,7 @@ namespace Solroto.Graphics
                     p.Velocity += baseVelocity.Value;
 
                 // constant acceleration (thrust)
-                if (AccelMode == AccelMode.Constant)
+                if (AccelMode == AccelMode.Normal)
                     p.Acceleration = d * Helper.RandomBetween(MinAccel, MaxAccel) + Wind;
                 // linear deceleration (drag)
                 else if (AccelMode == AccelMode.InverseVelocity)

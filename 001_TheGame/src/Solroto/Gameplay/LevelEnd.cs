@@ -5,6 +5,7 @@ using Solroto;
 using Solroto.Base;
 using Solroto.Gamestates;
 using Solroto.Gameplay;
+using Solroto.Graphics;
 using Microsoft.Xna.Framework;
 
 namespace Solroto.Gameplay
@@ -132,7 +133,7 @@ namespace Solroto.Gameplay
                 Gamestates.Global.CurrentScene.Filename == "LEVEL12c.level")
             {
                 ScoreManager.ScoreInfo scoreInfo = Game1.ScoreManager.GetScoreInfo(Gamestates.Global.CurrentScene.Filename);
-                scoreInfo.Grade = Gamestates.Grade.None;
+                scoreInfo.Grade = Gamestates.Grade.NotPlayed;
                 Game1.PropagateSoldierCount(Gamestates.Global.CurrentScene, Gamestates.Global.SoldierCount);
                 // "NULL" marks a level with no successor.
                 if (Gamestates.Global.CurrentScene.NextLevel != "NULL")
@@ -192,7 +193,7 @@ namespace Solroto.Gameplay
                 }
                 else if (actor is IDamageable)
                 {
-                    (actor as IDamageable).Damage(1000, DamageType.Bomb);
+                    (actor as IDamageable).Damage(1000, DamageType.InstantDeath);
                 }
             }
 
@@ -315,7 +316,7 @@ namespace Solroto.Gameplay
                         {
                             // A retry relaunches the same scene with a fade; otherwise the next
                             // level loads with the scene's own transition.
-                            Gamestates.Global.LaunchLevel(Gamestates.Global.CurrentScene.Filename, Level.TransitionType.TransitionFade);
+                            Gamestates.Global.LaunchLevel(Gamestates.Global.CurrentScene.Filename, Level.TransitionType.Fade);
                         }
                         else
                         {
@@ -393,7 +394,7 @@ namespace Solroto.Gameplay
 
             // Only fade transitions wait for the fade-out here; others launch the next level at
             // once.
-            if (Gamestates.Global.CurrentScene.Transition == Level.TransitionType.TransitionFade)
+            if (Gamestates.Global.CurrentScene.Transition == Level.TransitionType.Fade)
             {
                 state = State.FadingOut;
             }

@@ -262,7 +262,7 @@ namespace Solroto.Gameplay
                 foreach (ScoreInfo score in scores.Values)
                 {
                     score.Unlocked = true;
-                    score.Grade = Grade.S;
+                    score.Grade = Grade.BossDefeated;
                     score.Soldiers = 4;
                 }
             }
@@ -287,7 +287,7 @@ namespace Solroto.Gameplay
             public ScoreInfo(string levelName)
             {
                 this.Name = levelName;
-                this.Grade = Grade.F;
+                this.Grade = Grade.NotPlayed;
                 this.Soldiers = 0;
                 this.Unlocked = false;
             }

@@ -1,0 +1,9 @@
+namespace Solroto.Gameplay
+{
+    /// <summary>
+    /// Can be pushed by the wind.
+    /// </summary>
+    public interface IBlowable
+    {
+    }
+}
