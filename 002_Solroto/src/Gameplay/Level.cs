@@ -188,7 +188,7 @@ namespace Solroto.Gameplay
 		{
             // Names passed here are relative to the content root's Levels folder, e.g.
             // "level1.xml" becomes Content\Levels\level1.xml with the default root.
-            string file = BaseGame.AssetManager.Content.RootDirectory + @"\Levels\" + filename;
+            string file = Path.Combine(BaseGame.AssetManager.Content.RootDirectory, "Levels", filename);
             Load(file);
 		}
 
