@@ -449,18 +449,11 @@ namespace TheGame
     /// <param name="gameTime">The length of time since the last update.</param>
     public override void Update(GameTime gameTime)
     {
-      // get our current state - to trace events
-      MenuState state = State;
-
-      // The state is read before and after the base update so the frame where a fade-out ends and
-      // returns to Normal can be spotted.
       base.Update(gameTime);
 
-      MenuState nextState = State;
-      
-      // Only that transition triggers the unwind; it runs for any fade-out, including one started
-      // by launching a level.
-      if ((state == MenuState.FadingOut) && (nextState == MenuState.Normal))
+      // After B, once the fade-out has popped this screen, whatever was paused under it goes too,
+      // back down to the title screen.
+      if (quitToTitleScreen && Solroto.BaseGame.GameStateManager.Peek() != this)
       {
         // if none of which are the title screen
         while (!(Solroto.BaseGame.GameStateManager.Peek() is TitleScreen))
@@ -471,9 +464,6 @@ namespace TheGame
           // unless a TitleScreen is somewhere on the stack.
           toPop.Shutdown();          
         }
-        
-        // reinsert this game state acting as a title screen
-        Solroto.BaseGame.GameStateManager.Push(this);
       }
     }
 
