@@ -3,11 +3,11 @@ using Solroto.Base;
 namespace Solroto.Gameplay
 {
 	/// <summary>
-	/// Pickup that turns the player's gravity upside down for two seconds.
+	/// Pickup that turns the player's gravity upside down for half a second.
 	/// </summary>
 	public class GravityNode : Node
 	{
-		const float MAX_TIME = 2.0f;
+		const float MAX_TIME = 0.5f;
 
 		Player player;
 		float saved;
