@@ -16,8 +16,8 @@ namespace TheGame.Tests
     {
         public ContentTests()
         {
-            // Game1's constructor builds the managers; the content root is beside the program.
-            new Game1();
+            // An empty script: Game1 builds its managers and device, then ends at once.
+            GameRun.Play("");
         }
 
         [Fact]

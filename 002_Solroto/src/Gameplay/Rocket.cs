@@ -4,8 +4,8 @@ using Solroto.Physics;
 namespace Solroto.Gameplay
 {
     /// <summary>
-    /// Flies straight, with no gravity, and explodes on the first thing it hits that is not the
-    /// player, a node or another projectile.
+    /// Flies straight, with no gravity, and explodes on the first enemy, structure, rock or ground
+    /// it hits: what the flight path preview stops at.
     /// </summary>
     public class Rocket : ProjectileBase
     {
@@ -21,11 +21,10 @@ namespace Solroto.Gameplay
 
         public override void OnCollision(ICollidable thing)
         {
-            if (thing is Player || thing is Node || thing is ProjectileBase)
+            if (thing is Enemy || thing is Structure || thing is Lump || thing is Ground)
             {
-                return;
+                Detonate();
             }
-            Detonate();
         }
 
         public override void Detonate()
