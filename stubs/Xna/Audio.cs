@@ -97,25 +97,22 @@ namespace Microsoft.Xna.Framework.Media
     public class VideoPlayer : IDisposable
     {
         private Playback playback = new Playback(TimeSpan.Zero);
-        private Video video;
+        private Texture2D frame;
         private bool looped;
         public float Volume { get; set; }
         public bool IsLooped { get { return looped; } set { looped = value; playback.IsLooped = value; } }
         public MediaState State { get { return playback.State; } }
         public void Play(Video video)
         {
-            this.video = video;
+            frame = new Texture2D(null, video.Width, video.Height) { Name = "video:" + video.Name };
             playback = new Playback(video.Duration) { IsLooped = looped };
             playback.Play();
         }
         public void Pause() { playback.Pause(); }
         public void Resume() { playback.Resume(); }
         public void Stop() { playback.Stop(); }
-        /// <summary>The current frame: a texture named after the video.</summary>
-        public Texture2D GetTexture()
-        {
-            return video == null ? null : new Texture2D(null, video.Width, video.Height) { Name = "video:" + video.Name };
-        }
+        /// <summary>The current frame: a texture named after the video, made once a Play.</summary>
+        public Texture2D GetTexture() { return frame; }
         public void Dispose() { playback.Stop(); }
     }
 }

@@ -195,15 +195,17 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class RenderTarget2D : GraphicsResource
     {
+        private readonly Texture2D texture;
         public RenderTarget2D(GraphicsDevice device, int width, int height, int levels, SurfaceFormat format)
-        { Width = width; Height = height; }
+        { Width = width; Height = height; texture = new Texture2D(device, width, height) { Name = "(render target)" }; }
         public RenderTarget2D(GraphicsDevice device, int width, int height, int levels, SurfaceFormat format,
             MultiSampleType type, int quality) : this(device, width, height, levels, format) { }
         public RenderTarget2D(GraphicsDevice device, int width, int height, int levels, SurfaceFormat format,
             MultiSampleType type, int quality, RenderTargetUsage usage) : this(device, width, height, levels, format) { }
         public int Width { get; private set; }
         public int Height { get; private set; }
-        public Texture2D GetTexture() { return new Texture2D(null, Width, Height) { Name = "(render target)" }; }
+        /// <summary>The same texture each time, as in XNA.</summary>
+        public Texture2D GetTexture() { return texture; }
     }
 
     public class SpriteFont
