@@ -101,6 +101,9 @@ namespace TheGame.Tests
         {
             GameRun.Play(ToPlacement);
             Player player = Global.Player;
+            // A Boost and a Gravity node still placed are put away with the rest.
+            player.GameState.QuickInsert(new BoostNode("boostup", player.GameState));
+            player.GameState.QuickInsert(new GravityNode("fire", player.GameState));
             Global.EndLevel(Global.EndType.TimeUp);
             Assert.IsType<LevelEnd>(BaseGame.GameStateManager.Peek());
             // The enemy left alive and the missing bot.

@@ -41,7 +41,6 @@ namespace Solroto.Gameplay
 				player.ChangeAnimation(saved);
 				player = null;
 			}
-			gameState.QuickRemove(this);
 		}
 	}
 }

@@ -35,7 +35,6 @@ namespace Solroto.Gameplay
 				player.Gravity = saved;
 				player = null;
 			}
-			gameState.QuickRemove(this);
 		}
 	}
 }
