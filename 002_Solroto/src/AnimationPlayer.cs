@@ -143,7 +143,8 @@ namespace Solroto
         public void Update(TimeSpan time, bool relativeToCurrentTime,
             Matrix rootTransform)
         {
-            if (state != AnimState.Stopped)
+            // A player whose model had no clip to start has nothing to advance.
+            if (state != AnimState.Stopped && currentClipValue != null)
             {
                 UpdateBoneTransforms(time, relativeToCurrentTime);
 
@@ -235,12 +236,12 @@ namespace Solroto
             if (relativeToCurrentTime)
             {
                 // Freeze mode stops at the end and does not update the bones for that frame; other
-                // modes wrap the time with repeated subtraction, which would never end for a
-                // zero-length clip.
+                // modes, and the old clip while a freeze clip blends in, wrap the time with
+                // repeated subtraction, which would never end for a zero-length clip.
                 time += currentTimeValue;
 
                 // If we reached the end, loop back to the start.
-                if (mode == PlaybackMode.PlayOnceAndFreeze)
+                if (mode == PlaybackMode.PlayOnceAndFreeze && state != AnimState.Blending)
                 {
                     if (time >= currentClipValue.Duration)
                     {

@@ -16,6 +16,7 @@ namespace Solroto
         /// first.
         /// </summary>
         static ShaderEffect lineEffect;
+        VertexDeclaration vertexDeclaration;
         #endregion
 
         #region Constructor
@@ -32,6 +33,7 @@ namespace Solroto
         protected override void LoadContent()
         {
             base.LoadContent();
+            vertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPositionColor.VertexElements);
         }
 
         public override void Draw(GameTime gameTime)
@@ -58,9 +60,9 @@ namespace Solroto
             vpcs[5].Color = Color.Blue;
 
             lineEffect.Effect.Begin(SaveStateMode.SaveState);
-            // A new vertex declaration is built on every frame and handed to the device before
+            // The vertex declaration made once in LoadContent is handed to the device before
             // drawing.
-            GraphicsDevice.VertexDeclaration = new VertexDeclaration(GraphicsDevice, VertexPositionColor.VertexElements);
+            GraphicsDevice.VertexDeclaration = vertexDeclaration;
             // Depth testing is off so the axes show through geometry; it is switched back on
             // afterward, and that assumes it was on before.
             GraphicsDevice.RenderState.DepthBufferEnable = false;

@@ -109,15 +109,15 @@ namespace Solroto
         /// </summary>
         public static int Wrap(int value, int min, int max)
         {
-            if (value < min)
+            // Both ends are in range. With min 0 and max 10, -3 becomes 8, -15 becomes 7 and 11
+            // becomes 0.
+            while (value < min)
             {
-                // Shifts by the range only once. With min 0 and max 10, -3 becomes 7, but -15
-                // becomes -5, which is still out of range.
-                value += max - min;
+                value += max - min + 1;
             }
-            else if (value > max)
+            while (value > max)
             {
-                value -= max - min;
+                value -= max - min + 1;
             }
             return value;
         }
@@ -132,14 +132,13 @@ namespace Solroto
 
         public static string VectorToString(Vector3 v)
         {
-            // string.Concat uses the current culture for floats, so the output may not parse back
-            // with ParseVector3 under a comma-decimal locale.
+            // Invariant culture, as ParseVector3 reads it back.
             return string.Concat(
-                v.X,
+                v.X.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 DIVIDER,
-                v.Y,
+                v.Y.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 DIVIDER,
-                v.Z);
+                v.Z.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
 
         #region Randoms

@@ -163,8 +163,7 @@ namespace Solroto.Physics
                 // xx is |m + t*n|² - r², so xx <= 0 means the crossing of the p end plane lies
                 // within the cap disc.
                 float xx = k + (float)t * (2 * mn + (float)t * nn);
-                if(xx <= 0.0f)
-                    return 1;
+                return xx <= 0.0f ? 1 : 0;
 
             } else if(tt > dd) {
                 if(nd >= 0.0f)
@@ -173,8 +172,7 @@ namespace Solroto.Physics
                 t = (dd - md) / nd;
                 // Same disc test for the q end plane, expanded around d.
                 float xx = k + dd - 2 * md + (float)t * (2 * (mn - nd) + (float)t * nn);
-                if(xx <= 0.0f)
-                    return 1;
+                return xx <= 0.0f ? 1 : 0;
 
 
             }
@@ -322,13 +320,15 @@ namespace Solroto.Physics
             float md = Vector3.Dot(m, d);
             float nd = Vector3.Dot(n, d);
             float dd = Vector3.Dot(d, d);
+            // The rounded caps reach r past each end, which is r*|d| in the units of md.
+            float rd = r * (float)System.Math.Sqrt(dd);
 
             // the segment is pointing away from the capsule
-            if (md < 0.0f && md + nd < 0.0f)
+            if (md < -rd && md + nd < -rd)
                 return 0;
 
             // the segment is pointing away from the capsule
-            if (md > dd && md + nd > dd)
+            if (md > dd + rd && md + nd > dd + rd)
                 return 0;
 
             float nn = Vector3.Dot(n, n);
@@ -374,7 +374,10 @@ namespace Solroto.Physics
                 // The hit lies beyond the p end, so the rounded cap there is tested as a sphere.
                 BoundingSphere cs = new BoundingSphere(p, r);
                 Vector3? poi;
-                return IntersectSegmentSphere(sa, sb, cs, out t, out poi);
+                // The sphere test gives a distance along the segment; t is a fraction of it.
+                int hit = IntersectSegmentSphere(sa, sb, cs, out t, out poi);
+                t /= n.Length();
+                return hit;
 
             }
 
@@ -385,7 +388,9 @@ namespace Solroto.Physics
                 // The hit lies beyond the q end, so the sphere at q is tested.
                 BoundingSphere cq = new BoundingSphere(q, r);
                 Vector3? poi;
-                return IntersectSegmentSphere(sa, sb, cq, out t, out poi);
+                int hit = IntersectSegmentSphere(sa, sb, cq, out t, out poi);
+                t /= n.Length();
+                return hit;
             }
 
             t = time;
@@ -470,7 +475,8 @@ namespace Solroto.Physics
             if (p.Z < b.Min.Z) v -= Vector3.UnitZ;
             else if (p.Z > b.Max.Z) v += Vector3.UnitZ;
 
-            v.Normalize();
+            if (v != Vector3.Zero)
+                v.Normalize();
 
             normal = v;
         }
@@ -520,7 +526,7 @@ namespace Solroto.Physics
             if (p.Z > b.Max.Z) v |= 4;
 
             int m = u + v;
-            Vector3 sa = p, sb = p + d;
+            Vector3 sa = s.Center, sb = s.Center + d;
 
             // Corner region. Corner(b, v) is the corner nearest the hit, and the three edges
             // meeting there are tested as capsules, keeping the earliest contact.
@@ -637,6 +643,10 @@ namespace Solroto.Physics
             float[] bMin = FloatArrayFromVector3(b.Min), bMax = FloatArrayFromVector3(b.Max);
 
             for (int i = 0; i < 3; i++) {
+                // Apart on an axis with no relative motion, they never meet.
+                if (d[i] == 0 && (bMax[i] < aMin[i] || bMin[i] > aMax[i]))
+                    return 0;
+
                 if (d[i] < 0) { // box is moving to the left
 
                     // b is wholly below a and moving further down, so they never overlap on this

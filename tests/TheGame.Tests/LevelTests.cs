@@ -116,6 +116,13 @@ namespace TheGame.Tests
 
             Global.LaunchLevel("LEVEL04d.level", Level.TransitionType.Fade);
             Assert.IsType<BossFight>(BaseGame.GameStateManager.Peek());
+            // A rocket hit during the charge costs ten power, not all above 100.
+            Player ace = Global.Player;
+            ace.EnableEcs();
+            ace.Charge(500);
+            ace.OnCollision(new Rocket("rocketA", ace.GameState));
+            ace.Charge(510);
+            Assert.Equal(Boss.BossAIState.Dead, ace.GameState.GatherObjects<Boss>().Single().BossState);
             Global.EndLevel(Global.EndType.KilledBoss);
             Assert.Equal(Grade.BossDefeated, Game1.ScoreManager.GetScoreInfo("LEVEL04d.level").Grade);
             Assert.True(Game1.ScoreManager.GetScoreInfo("LEVEL05a.level").Unlocked);
@@ -157,6 +164,13 @@ namespace TheGame.Tests
             touch(new DashNode("dash", level));
             Assert.Equal(new Vector3(200, 0, 0), player.Velocity);
             Assert.True(player.EnableGhost);
+            // A copy of the player draws its ghost and charge bar too.
+            Player copy = (Player)player.Clone();
+            level.QuickInsert(copy);
+            copy.EnableGhost = true;
+            copy.Draw(new GameTime());
+            copy.draw_charge_bar(level.SpriteManager);
+            level.QuickRemove(copy);
             touch(new DrillNode("drill", level));
             Assert.True(player.Drill);
             touch(new WindNode("wind", level));

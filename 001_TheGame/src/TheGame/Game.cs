@@ -163,13 +163,14 @@ namespace TheGame
                     {
                         ScoreManager.ScoreInfo score = ScoreManager.GetScoreInfo(Global.CurrentScene.Filename);
                         score.Grade = Grade.BossDefeated;
-                        PropagateSoldierCount(Global.CurrentScene, Global.SoldierCount);
 
                         if (Global.CurrentScene.NextLevel != "NULL")
                         {
                             ScoreManager.ScoreInfo next = ScoreManager.GetScoreInfo(Global.CurrentScene.NextLevel);
                             next.Unlocked = true;
                         }
+                        // Saves the scores, so it comes after the unlock.
+                        PropagateSoldierCount(Global.CurrentScene, Global.SoldierCount);
                         break;
                     }
             }

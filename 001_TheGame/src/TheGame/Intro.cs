@@ -29,7 +29,7 @@ namespace TheGame
         {
             base.Shutdown();
 
-            if (player != null && player.State == MediaState.Playing)
+            if (player != null)
             {
                 player.Dispose();
                 player = null;

@@ -91,6 +91,7 @@ namespace TheGame
                         loadState = LoadState.Done;
                         nextState = new TitleScreen();
                         this.Exit();
+                        break;
                     }
                 }
             }

@@ -48,6 +48,7 @@ namespace TheGame
         public override void Shutdown()
         {
             player.Stop();
+            player.Dispose();
             base.Shutdown();
         }
 

@@ -74,10 +74,10 @@ namespace Solroto.Base
         public void DiscardTexture(string texture)
         {
             // Throws KeyNotFoundException when the name is not cached; the next GetTexture reloads
-            // from the ContentManager.
+            // from the ContentManager, which owns the texture and hands the same one back, so it
+            // is not disposed here.
             Texture2D tex = textures[texture];
             textures.Remove(texture);
-            tex.Dispose();
         }
 
         /// <summary>

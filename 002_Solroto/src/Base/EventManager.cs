@@ -85,12 +85,14 @@ namespace Solroto.Base
                 // Events due on the same update fire in slot order, not in scheduled order.
                 if (evt.active && evt.time <= elapsed)
                 {
-                    // A callback that schedules a new event may get a later slot and fire on this
-                    // same pass.
-                    evt.callback.Invoke();
+                    // The slot is freed first, so a callback that cancels events does not queue
+                    // it twice. A callback that schedules a new event may get a later slot and
+                    // fire on this same pass.
+                    TimerCallback callback = evt.callback;
                     evt.active = false;
                     evt.callback = null;
                     freeEvents.Enqueue(evt);
+                    callback.Invoke();
                 }
             }
         }

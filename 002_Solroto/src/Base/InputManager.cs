@@ -110,12 +110,12 @@ namespace Solroto.Base
                 }
 
                 // For example, at 0.25 of the duration the ramp is 0.5 and at the midpoint it is
-                // 1; magnitude is stored but the ramp alone sets the motors.
+                // 1; the ramp scales the magnitude.
                 float ratio = (float)elapsed_vibration_time.TotalSeconds / (float)vibration_time.TotalSeconds;
                 // ramp function from 0 to 1 to 0
                 float rampFunc = 1f - System.Math.Abs(2f * ratio - 1f);
 
-                GamePad.SetVibration(activePlayer, rampFunc, rampFunc);
+                GamePad.SetVibration(activePlayer, amplitude * rampFunc, amplitude * rampFunc);
             }
         }
 

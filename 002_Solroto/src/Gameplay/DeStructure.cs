@@ -26,12 +26,15 @@ namespace Solroto.Gameplay
         }
         public void Damage(int amount, DamageType type)
         {
+            // Already destroyed: a second hit, such as another explosion in the same frame, does
+            // nothing.
+            if (life <= 0)
+                return;
             // Only explosive, crushing and drill damage lowers life; other types still reach the
             // death check.
             if (type == DamageType.Explosive || type == DamageType.Crushing || type == DamageType.Drill)
                 life -= amount;
-            // Starting at 30, 30 explosive damage removes it; a later hit at zero or less spawns
-            // the effects again.
+            // Starting at 30, 30 explosive damage removes it.
             if (life <= 0)
             {
                 gameState.EffectsManager.Explosion(position, 16);

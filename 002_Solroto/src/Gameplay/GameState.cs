@@ -84,10 +84,13 @@ namespace Solroto.Gameplay {
             // When ReallyUpdateTimer is off only the player updates.
             if (Global.ReallyUpdateTimer) {
                 // Indexed loops tolerate objects added during the pass; the new ones update in the
-                // same frame.
+                // same frame. When the slot no longer holds thing, one at or before it was removed,
+                // and the next object has moved down into it.
                 for (int c = 0; c < updateableList.Count; c++) {
                     IUpdateable thing = updateableList[c];
                     thing.Update(gameTime);
+                    if (c < updateableList.Count && updateableList[c] != thing)
+                        c--;
                 }
             } else
                 if (Global.Player != null)

@@ -46,8 +46,7 @@ namespace Solroto.Gameplay
 
         public object Clone()
         {
-            // Copies the scalar settings; the sprite list is shared rather than copied, so adding
-            // a sprite to either level shows in both.
+            // Copies the scalar settings and the sprite list.
             Level level = new Level();
             level.nodeLimit = this.nodeLimit;
             level.timeLimit = this.timeLimit;
@@ -63,7 +62,7 @@ namespace Solroto.Gameplay
             // are cleared before copying this level's set.
             level.AllowedNodes.Clear();
             level.AllowedNodes.AddRange(this.AllowedNodes);
-            level.sprites = this.sprites;
+            level.sprites = new List<ScriptedSprite>(this.sprites);
 
 
             // Each object must implement ICloneable; if one doesn't, the cast yields null and the

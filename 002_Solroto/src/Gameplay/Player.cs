@@ -89,6 +89,8 @@ namespace Solroto.Gameplay
         protected Player(Player thing)
             : base(thing)
         {
+            Initialize();
+            chargeBar = thing.chargeBar;
         }
 
         // Signalling for another player (nodes can attach to players).
@@ -448,9 +450,7 @@ namespace Solroto.Gameplay
             else if (state == State.ecs && thing is Rocket)
             {
                 ecsPower += -10;
-                // Power here is capped at 100, not MAX_POWER, so a rocket hit with power above 100
-                // drops it to 100.
-                ecsPower = Helper.Clamp(ecsPower, 0, 100);
+                ecsPower = Helper.Clamp(ecsPower, 0, MAX_POWER);
             }
         }
     }

@@ -60,8 +60,7 @@ namespace Solroto.Gameplay
         }
 
         /// <summary>
-        /// The damage argument is not applied; the area damage below always uses 100 within the
-        /// given radius.
+        /// Deals the given damage to everything within the given radius.
         /// </summary>
         protected void Explode(int damage, float radius)
         {
@@ -76,7 +75,7 @@ namespace Solroto.Gameplay
             BaseGame.SoundManager.PlaySoundOnce("explosion1");
             if (iphys.PhysicsManager != null)
             {
-                iphys.PhysicsManager.DamageBySphere(sphere, damageType, 100);
+                iphys.PhysicsManager.DamageBySphere(sphere, damageType, damage);
             }
             BaseGame.InputManager.Vibration(TimeSpan.FromSeconds(0.25), 1.0f);
         }

@@ -120,9 +120,9 @@ namespace Solroto.Gameplay
                 gameState is Simulation &&
                 elapsed >= IDLE_TIME)
             {
-                // Cleared so the idle timer does not fire again every frame while the shot is
-                // still pending.
-                elapsed = TimeSpan.Zero;
+                // Held back until shoot restarts it, so the idle timer does not fire again while
+                // the shot is still pending.
+                elapsed = TimeSpan.MinValue;
                 
                 gameState.EventManager.ScheduleEvent(
                     new TimerCallback(shoot), 

@@ -32,8 +32,7 @@ namespace Solroto.Graphics
         private Matrix viewRotOnly;
 
         /// <summary>
-        /// The finalizer calls Dispose, so Dispose can run twice, and it runs on the finalizer
-        /// thread.
+        /// The finalizer calls Dispose only when Dispose was not called.
         /// </summary>
         ~GraphicsManager()
         {
@@ -127,6 +126,10 @@ namespace Solroto.Graphics
         /// </summary>
         public void Dispose()
         {
+            GC.SuppressFinalize(this);
+            // Nothing is made before the device exists.
+            if (spriteBatch == null)
+                return;
             dummyEffect.Dispose();
             resolveTexture.Dispose();
             spriteBatch.Dispose();

@@ -113,7 +113,7 @@ namespace Solroto.Graphics
         }
 
         /// <summary>
-        /// Lines are "Key Value" separated by a space or tab; blank lines and lines starting with
+        /// Lines are "Key Value" separated by spaces or tabs; blank lines and lines starting with
         /// // are skipped, unknown keys are ignored.
         /// </summary>
         private void load_from_disk(string filename)
@@ -126,7 +126,7 @@ namespace Solroto.Graphics
             {
                 var line = sr.ReadLine().Trim();
                 if (string.IsNullOrEmpty(line) || line.StartsWith("//")) continue;
-                var split = line.Split(ParticleEffect.split);
+                var split = line.Split(ParticleEffect.split, StringSplitOptions.RemoveEmptyEntries);
                 // A line without a value has no second element, so split[1] throws; extra words
                 // after the value are ignored.
                 var lhs = split[0];
@@ -362,8 +362,9 @@ namespace Solroto.Graphics
             effect.CurrentTechnique.Passes[0].End();
             effect.End();
 
-            // Restores render state for later drawing: blending off, standard alpha factors, depth
-            // on.
+            // Restores render state for later drawing: back-face culling, blending off, standard
+            // alpha factors, depth on.
+            device.RenderState.CullMode = CullMode.CullCounterClockwiseFace;
             device.RenderState.AlphaBlendEnable = false;
             device.RenderState.AlphaTestEnable = false;
             device.RenderState.SourceBlend = Blend.SourceAlpha;

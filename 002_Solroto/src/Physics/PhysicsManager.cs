@@ -96,7 +96,8 @@ namespace Solroto.Physics
 		/// <summary>
 		/// Exchanges momentum along the line of centers with restitution 1, weighted by the two
 		/// masses. Any remaining overlap is split in proportion to each sphere's speed: speeds 3
-		/// and 1 move them 0.75 and 0.25 of it, after the overlap is scaled by 10.
+		/// and 1 move them 0.75 and 0.25 of it, after the overlap is scaled by 10. Two spheres at
+		/// rest have no speeds to split it by and stay where they are.
 		/// </summary>
 		static bool reflect_spheres(ref BoundingSphere s1, ref BoundingSphere s2, float m1, float m2, ref Vector3 v1, ref Vector3 v2)
 		{
@@ -111,13 +112,13 @@ namespace Solroto.Physics
 			Vector3 vv1 = v1 - (m2 * poon / (m1 + m2) * (1 + e)) * n;
 			Vector3 vv2 = v2 + (m1 * poon / (m1 + m2) * (1 + e)) * n;
 			double overlap = calc_overlap(ref s1, ref s2);
+			double sum = v1.Length() + v2.Length();
 
 		   	// pushout if there's overlap
-			if(overlap > 0)
+			if(overlap > 0 && sum > 0)
 			{
 				// share the problem
 
-				double sum = v1.Length() + v2.Length();
 				double r_v1 = v1.Length()/sum;
 				double r_v2 = v2.Length()/sum;
 
@@ -138,8 +139,9 @@ namespace Solroto.Physics
 		#region DYNAMIC_VS_DYNAMIC
 
 		/// <summary>
-		/// ProcessOneMove has already advanced both boxes a full step, so both are rewound to
-		/// LastPosition first. If the hit time lambda lies in [0, dt], both move to just before
+		/// ProcessOneMove has already advanced the source a full step, and the target if it came
+		/// earlier in the list, so both are rewound to where they stood at the frame's start. If
+		/// the hit time lambda lies in [0, dt], both move to just before
 		/// contact and exchange momentum along the center-to-center line. Each is then scaled by
 		/// its own elasticity and moved for the rest of the step, with a 1.05 factor. Otherwise
 		/// both stay at LastPosition.
@@ -159,6 +161,9 @@ namespace Solroto.Physics
 			Vector3 stVelocity = physical_source.Velocity;
 			Vector3 byeVelocity = physical_target.Velocity;
 
+			// A target not yet moved this frame starts from where it stands.
+			if (physical_target.Flag == 0)
+				physical_target.LastPosition = physical_target.Position;
 			physical_source.Position = physical_source.LastPosition;
 			physical_target.Position = physical_target.LastPosition;
 			float mass1 = physical_source.Mass;
@@ -350,8 +355,10 @@ namespace Solroto.Physics
 			BoundingSphere s1 = (( Sphere ) thing1.CollisionShape ).xnaSphere;
 			BoundingSphere s2 = ((Sphere) thing2.CollisionShape).xnaSphere;
 
-			// set the center to the target's last known position
-
+			// set the center to the target's last known position; a partner not yet moved this
+			// frame starts from where it stands
+			if (thing2.Flag == 0)
+				thing2.LastPosition = thing2.Position;
 			s1.Center = thing1.LastPosition;
 			s2.Center = thing2.LastPosition;
 

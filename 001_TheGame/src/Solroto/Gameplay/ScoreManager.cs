@@ -187,6 +187,7 @@ namespace Solroto.Gameplay
 
         private void internal_save_scores(object param)
         {
+            lock (syncObject)
             using (StorageContainer container = StorageDevice.OpenContainer(TITLE))
             {
                 string filename = Path.Combine(container.Path, SAVE_FILE);
