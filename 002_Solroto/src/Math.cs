@@ -368,10 +368,8 @@ namespace Solroto.Physics
             t = time;
 
             if (md + time * nd < 0.0f) {
-                if (nd <= 0.0f)
-                    return 0;
-
-                // The hit lies beyond the p end, so the rounded cap there is tested as a sphere.
+                // The hit lies beyond the p end, so the rounded cap there is tested as a sphere,
+                // which a segment can meet whichever way it runs along the axis.
                 BoundingSphere cs = new BoundingSphere(p, r);
                 Vector3? poi;
                 // The sphere test gives a distance along the segment; t is a fraction of it.
@@ -382,9 +380,6 @@ namespace Solroto.Physics
             }
 
             if (md + time * nd > dd) {
-                if (nd >= 0.0f)
-                    return 0;
-
                 // The hit lies beyond the q end, so the sphere at q is tested.
                 BoundingSphere cq = new BoundingSphere(q, r);
                 Vector3? poi;

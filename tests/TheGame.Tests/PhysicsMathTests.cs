@@ -70,6 +70,7 @@ namespace TheGame.Tests
             // Passes only through the rounded end below the bottom: t is a fraction of the segment.
             Assert.Equal(1, Math.IntersectSegmentCapsule(new Vector3(-2, -0.6f, 0), new Vector3(2, -0.4f, 0), Vector3.Zero, new Vector3(0, 10, 0), 1, out t));
             Assert.Equal(0.29f, t.Value, 2);
+            Assert.Equal(1, Math.IntersectSegmentCapsule(new Vector3(-2, -0.5f, 0), new Vector3(2, -0.5f, 0), Vector3.Zero, new Vector3(0, 10, 0), 1, out t));
             // A sphere moving onto a box edge touches it when its centre comes one radius from it.
             BoundingBox box = new BoundingBox(Vector3.Zero, new Vector3(2, 2, 2));
             Assert.Equal(1, Math.IntersectMovingSphereAABB(new BoundingSphere(new Vector3(-2, -2, 1), 1), new Vector3(4, 4, 0), box, out t, out q));
