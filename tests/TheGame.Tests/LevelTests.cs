@@ -65,6 +65,13 @@ namespace TheGame.Tests
         }
 
         [Fact]
+        public void ABoostNodeInThePathShowsItsOwnActionSprite()
+        {
+            string output = GameRun.Play(ToPlacement + "LeftThumbstickDown*12\n5\nA\n5\nX\n" + string.Concat(Enumerable.Repeat("10\nscreen\n", 12)));
+            Assert.Contains("boost_256x256", output);
+        }
+
+        [Fact]
         public void PlacementHoldsTheNodeLimitRefusesOverlapsAndTakesBack()
         {
             string place = "LeftThumbstickRight*12\n5\nA\n5\n";
