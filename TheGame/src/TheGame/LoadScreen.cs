@@ -66,8 +66,7 @@ namespace TheGame
             {
                 // Join with a 1 ms wait returns true once DoLoad has finished; it returns false
                 // while loading is still going on.
-                bool timeout = thread.Join(1);
-                if(timeout == true)
+                if(thread.Join(1))
                 {
                     loadState = LoadState.WaitingForInput;
                     // Fetched only after loading ends, because this texture is loaded by DoLoad.

@@ -26,7 +26,7 @@ namespace TheGame
     /// </summary>
     private const float MIN_BRIGHTNESS = -0.6F;
 
-    // min/max volume values to pass to game's SoundManager.SfxVolume/MusixVolume properties 
+    // min/max volume values to pass to game's SoundManager.SfxVolume/MusicVolume properties 
     // ...and to pass to the AudioEngine, 0.0f is min volume, +1.0f is max volume
     private const float MIN_SFX_VOLUME = 0.0F;    
     private const float MAX_SFX_VOLUME = +1.0F;
@@ -85,7 +85,7 @@ namespace TheGame
     /// Set from the value using the same mapping that adjust uses, so the slider and the setting
     /// stay in step.
     /// </summary>
-    private Point musixSlider;
+    private Point musicSlider;
     private Point brightnessSlider;
     private Point contrastSlider;
 
@@ -125,7 +125,7 @@ namespace TheGame
       origBrightness = brightnessSlider = BrightnessToPoint(BaseGame.GraphicsManager.Brightness);      
       origContrast = contrastSlider = ContrastToPoint(BaseGame.GraphicsManager.Contrast);
       sfxSlider = SfxVolumeToPoint(BaseGame.SoundManager.SfxVolume);
-      musixSlider = MusicVolumeToPoint(BaseGame.SoundManager.MusicVolume);
+      musicSlider = MusicVolumeToPoint(BaseGame.SoundManager.MusicVolume);
     }
 
     /// <summary>
@@ -216,7 +216,7 @@ namespace TheGame
       SpriteManager.EnqueueSprite(slider, brightnessSlider, this.color);
       SpriteManager.EnqueueSprite(slider, contrastSlider, this.color);      
       SpriteManager.EnqueueSprite(slider, sfxSlider, this.color);
-      SpriteManager.EnqueueSprite(slider, musixSlider, this.color);
+      SpriteManager.EnqueueSprite(slider, musicSlider, this.color);
 
       // draw cursor over these options at its next location
       SpriteManager.EnqueueSprite(cursor, CURSOR_LOCS[(int)selected], this.color);
@@ -300,7 +300,7 @@ namespace TheGame
           float music = BaseGame.SoundManager.MusicVolume + (amount * (MAX_MUSIC_VOLUME - MIN_MUSIC_VOLUME));                    
           music = MathHelper.Clamp(music, MIN_MUSIC_VOLUME, MAX_MUSIC_VOLUME);
           BaseGame.SoundManager.MusicVolume = music;
-          musixSlider = MusicVolumeToPoint(music);
+          musicSlider = MusicVolumeToPoint(music);
           break;
       }
     }

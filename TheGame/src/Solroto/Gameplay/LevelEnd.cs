@@ -207,10 +207,9 @@ namespace Solroto.Gameplay
         private void start_bomber(int index, string model)
         {
             FirstPersonCamera camera = Gamestates.Global.Camera;
-            Bomber bomber = null;
             Vector3 start = bomber_starts[index];
             start.X += camera.Position.X;
-            bomber = new Bomber(model, this);
+            Bomber bomber = new Bomber(model, this);
             bomber.Position = start;
             bomber.Velocity = new Vector3(BOMBER_SPEED, 0, 0);
             bomber.Scale = bomberScale;
