@@ -159,15 +159,15 @@ namespace Solroto
         public static Vector3 RandomDirection3D()
         {
             float x, y, z;
-            Vector3 xx;
+            Vector3 direction;
             x = RandomBetween(-1f, 1f);
             // Y is drawn from [0, 1), so directions point into the upper hemisphere. An all-zero
             // draw normalizes to NaN.
             y = RandomBetween(0f, 1f);
             z = RandomBetween(-1f, 1f);
-            xx = new Vector3(x, y, z);
-            xx.Normalize();
-            return xx;
+            direction = new Vector3(x, y, z);
+            direction.Normalize();
+            return direction;
         }
         #endregion
 

@@ -103,8 +103,8 @@ namespace Solroto.Gameplay
                     cursor.X = old_cursor.X;
                 }
 
-                if (currentNodeScreenCoord.Y < (float)50
-                    || currentNodeScreenCoord.Y > (float)650)
+                if (currentNodeScreenCoord.Y < 50
+                    || currentNodeScreenCoord.Y > 650)
                 {
                     cursor.Y = old_cursor.Y;
                 }

@@ -106,11 +106,11 @@ namespace Solroto.Physics
 
 			Vector3 V = v1 - v2;
 
-			float poon = Vector3.Dot(V, n);
+			float normalSpeed = Vector3.Dot(V, n);
 			float e = 1f;
 
-			Vector3 vv1 = v1 - (m2 * poon / (m1 + m2) * (1 + e)) * n;
-			Vector3 vv2 = v2 + (m1 * poon / (m1 + m2) * (1 + e)) * n;
+			Vector3 vv1 = v1 - (m2 * normalSpeed / (m1 + m2) * (1 + e)) * n;
+			Vector3 vv2 = v2 + (m1 * normalSpeed / (m1 + m2) * (1 + e)) * n;
 			double overlap = calc_overlap(ref s1, ref s2);
 			double sum = v1.Length() + v2.Length();
 
@@ -158,8 +158,8 @@ namespace Solroto.Physics
 			IPhysical physical_target = (IPhysical) c2;
 
 			// initialize variables
-			Vector3 stVelocity = physical_source.Velocity;
-			Vector3 byeVelocity = physical_target.Velocity;
+			Vector3 sourceVelocity = physical_source.Velocity;
+			Vector3 targetVelocity = physical_target.Velocity;
 
 			// A target not yet moved this frame starts from where it stands.
 			if (physical_target.Flag == 0)
@@ -169,7 +169,7 @@ namespace Solroto.Physics
 			float mass1 = physical_source.Mass;
 			float mass2 = physical_target.Mass;
 
-			int collType = Math.IntersectMovingAABBAABB( source , target , stVelocity , byeVelocity , out lambda1 , out lambda2);
+			int collType = Math.IntersectMovingAABBAABB( source , target , sourceVelocity , targetVelocity , out lambda1 , out lambda2);
 
 			if( collType != Math.IntersectionType.NONE)
 			{
@@ -177,32 +177,32 @@ namespace Solroto.Physics
 				if( 0.0f <= lambda1 && lambda1 <= dt )
 				{
 					// push out the first			
-					physical_source.Position  += (1 - epsilon) * lambda1 * stVelocity;
-					physical_target.Position += (1 - epsilon) * lambda1 * byeVelocity;
+					physical_source.Position  += (1 - epsilon) * lambda1 * sourceVelocity;
+					physical_target.Position += (1 - epsilon) * lambda1 * targetVelocity;
 
 					// find normal
 					Vector3 normal = physical_target.Position - physical_source.Position ;
 					normal.Normalize();
 
 					// reflect the player source off the mofo
-					Vector3 v = stVelocity - byeVelocity;
-					float poon = Vector3.Dot(v , normal);
+					Vector3 v = sourceVelocity - targetVelocity;
+					float normalSpeed = Vector3.Dot(v , normal);
 					float e	 = 1f;
 
-					Vector3 stvelocity_new =  stVelocity - (mass2 * poon / (mass1+mass2) * (1+e))*normal;
-					Vector3 byevelocity_new =byeVelocity + (mass1 * poon / (mass1+mass2) * (1+e))* normal;
+					Vector3 newSourceVelocity =  sourceVelocity - (mass2 * normalSpeed / (mass1+mass2) * (1+e))*normal;
+					Vector3 newTargetVelocity =targetVelocity + (mass1 * normalSpeed / (mass1+mass2) * (1+e))* normal;
 
-					stVelocity = stvelocity_new * physical_source.Elasticity;
-					byeVelocity = byevelocity_new * physical_target.Elasticity;
+					sourceVelocity = newSourceVelocity * physical_source.Elasticity;
+					targetVelocity = newTargetVelocity * physical_target.Elasticity;
 
 
 
 					// push out the second
-					physical_source.Position += (1.05f) *(dt - lambda1) * stVelocity;
-					physical_target.Position += (1.05f) * (dt - lambda1) * byeVelocity;
+					physical_source.Position += (1.05f) *(dt - lambda1) * sourceVelocity;
+					physical_target.Position += (1.05f) * (dt - lambda1) * targetVelocity;
 
-					physical_source.Velocity = stVelocity;
-					physical_target.Velocity = byeVelocity;
+					physical_source.Velocity = sourceVelocity;
+					physical_target.Velocity = targetVelocity;
 
 					return true;
 				}
@@ -541,17 +541,17 @@ namespace Solroto.Physics
 		/// </summary>
 		public void DamageBySphere( BoundingSphere sphere , Solroto.Gameplay.DamageType type , int damage )
 		{
-			IList<Actor> levicullis = this.Gather<Actor>( sphere );
+			IList<Actor> actors = this.Gather<Actor>( sphere );
 
-			foreach( Actor thing in levicullis)
+			foreach( Actor thing in actors)
 			{
 				if((thing as Solroto.Gameplay.IDamageable) != null && 
 					(this.AnyWhatBetweenTheseTwoPoints<Solroto.Gameplay.Structure>(sphere.Center , thing.Position , thing ) == null ||
 					this.AnyWhatBetweenTheseTwoPoints<Solroto.Gameplay.Structure>(sphere.Center , thing.Position , thing ) is Solroto.Gameplay.DeStructure))
 
 				{
-					Solroto.Gameplay.IDamageable foo = ( thing as  Solroto.Gameplay.IDamageable );
-					foo.Damage( damage , type );
+					Solroto.Gameplay.IDamageable damageable = ( thing as  Solroto.Gameplay.IDamageable );
+					damageable.Damage( damage , type );
 				}
 			}
 		}
@@ -703,7 +703,7 @@ namespace Solroto.Physics
 					ret.Add( dd );
 			}
 
-			return ret.AsReadOnly(); ;
+			return ret.AsReadOnly();
 
 		}
 
@@ -723,9 +723,9 @@ namespace Solroto.Physics
 			{
 				if(t != skip && t is T)
 				{
-				Aabb gg = (Aabb) t.CollisionShape;
-				float? dd = gg.xnaBoundingBox.Intersects(r);
-				if(dd != null && 0 <= (float)dd && (float) dd <=  maxlength )
+				Aabb box = (Aabb) t.CollisionShape;
+				float? distance = box.xnaBoundingBox.Intersects(r);
+				if(distance != null && 0 <= (float)distance && (float) distance <=  maxlength )
 				{
 
 						return t as T;
@@ -754,14 +754,14 @@ namespace Solroto.Physics
 		{
 			IList<ICollidable> collidables = GetCollisions( shape );
 
-			List<T> booty = new List<T>();
+			List<T> found = new List<T>();
 			for( int i = 0; i < collidables.Count; ++i)
 			{
 				T dd = collidables[i] as T;
 				if(dd != null)
-					booty.Add( dd );
+					found.Add( dd );
 			}
-			return booty.AsReadOnly();
+			return found.AsReadOnly();
 		}
 		/// <summary>
 		/// Determines if a shape collides with anything that we're registered
@@ -848,7 +848,7 @@ namespace Solroto.Physics
 
 			// LHS is our first, RHS is our second
 
-			collisionTests[ (byte) (sbyte) lhs , (byte) (sbyte) rhs] = test;
+			collisionTests[ (sbyte) lhs , (sbyte) rhs] = test;
 
 		}
 
@@ -861,7 +861,7 @@ namespace Solroto.Physics
 			// Sphere|[AABB , AABB	 ,Sphere , (?)
 			// Plane |[?    , (?)  , ?      , Plane (null, doesn't exist)
 
-			collisionHandlers[ (byte) (sbyte) lhs , (byte) (sbyte) rhs ] = handler;
+			collisionHandlers[ (sbyte) lhs , (sbyte) rhs ] = handler;
 		}
 		#endregion
 	}
