@@ -248,10 +248,9 @@ namespace Solroto
 
             set
             { 
-                BaseModel newModel = null;
                 // Each actor gets its own clone of the shared asset, so animation on one instance
                 // does not drive the others.
-                newModel = (BaseModel)BaseGame.AssetManager.GetModel(value).Clone();
+                BaseModel newModel = (BaseModel)BaseGame.AssetManager.GetModel(value).Clone();
                 
                 model = newModel;
                 OnSetModel();

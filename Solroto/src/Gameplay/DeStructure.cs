@@ -12,7 +12,7 @@ namespace Solroto.Gameplay
 
         }
         protected DeStructure(DeStructure thing)
-            : base((Structure)thing)
+            : base(thing)
         {
 
         }

@@ -22,7 +22,7 @@ namespace Solroto.Gameplay
         /// The copy builds a fresh plane instead of sharing the source's.
         /// </summary>
         protected Ground(Ground thing)
-            : base((Actor)thing)
+            : base(thing)
         {
             cachedPlane = new Solroto.Physics.Plane(new Microsoft.Xna.Framework.Plane(0.0f, 1.0f, 0.0f, 0.0f));
         }

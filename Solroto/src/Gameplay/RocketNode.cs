@@ -40,8 +40,8 @@ namespace Solroto.Gameplay
         public RocketNode(string modelName, GameState gameState)
             : base(modelName, gameState, NodeType.Rocket, "cannonbotROCKET")
         {
-            rocket = (BaseModel)BaseGame.AssetManager.GetModel("rocketA");
-            arrow = (BaseModel)BaseGame.AssetManager.GetModel("arrow");
+            rocket = BaseGame.AssetManager.GetModel("rocketA");
+            arrow = BaseGame.AssetManager.GetModel("arrow");
         }
 
         

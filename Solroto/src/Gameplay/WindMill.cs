@@ -23,7 +23,7 @@ namespace Solroto.Gameplay
 		/// <summary>
 		/// The clone gets its own list holding the same object references.
 		/// </summary>
-		protected WindMill(WindMill thing) : base( (Actor) thing)
+		protected WindMill(WindMill thing) : base( thing)
 		{
 			this.controlledObjects.Clear();
 			this.controlledObjects.AddRange( thing.controlledObjects ); 

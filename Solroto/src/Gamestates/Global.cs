@@ -86,7 +86,7 @@ namespace Solroto.Gamestates
             char c = level[index];
 
             // Letters are counted from 'a' as 1; an uppercase letter would give a negative star.
-            return ((int)c - ((int)'a')) + 1;
+            return (c - 'a') + 1;
         }
 
         public static bool ReallyUpdateTimer
@@ -350,14 +350,14 @@ namespace Solroto.Gamestates
 
             // Only the seconds component is shown, so 1:05.37 shows "05:37"; minutes are dropped.
             int seconds = clock.Seconds;
-            currString += ((int)(seconds / 10)).ToString();
-            currString += ((int)(seconds % 10)).ToString() + ":";
+            currString += (seconds / 10).ToString();
+            currString += (seconds % 10).ToString() + ":";
 
             // Hundredths of a second: 370 ms gives 37, shown as "37".
             int millisecs = clock.Milliseconds / 10;
 
-            currString += ((int)(millisecs / 10)).ToString();
-            currString += ((int)(millisecs % 10)).ToString() + "";
+            currString += (millisecs / 10).ToString();
+            currString += (millisecs % 10).ToString() + "";
             
             return currString;
         }
