@@ -92,30 +92,30 @@ namespace Solroto.Gameplay {
 
         public XmlNode CreateNode(XmlDocument xmlDoc) {
             XmlNode node = xmlDoc.CreateElement("ScriptedSprite");
-            XmlAttribute att1 = xmlDoc.CreateAttribute("Sprite");
-            att1.Value = sprite;
-            XmlAttribute att2 = xmlDoc.CreateAttribute("Sound");
-            att2.Value = sound;
-            XmlAttribute att3 = xmlDoc.CreateAttribute("Location");
-            att3.Value = Helper.PointToString(location);
-            XmlAttribute att4 = xmlDoc.CreateAttribute("Time");
-            att4.Value = time.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            XmlAttribute spriteAttrib = xmlDoc.CreateAttribute("Sprite");
+            spriteAttrib.Value = sprite;
+            XmlAttribute soundAttrib = xmlDoc.CreateAttribute("Sound");
+            soundAttrib.Value = sound;
+            XmlAttribute locationAttrib = xmlDoc.CreateAttribute("Location");
+            locationAttrib.Value = Helper.PointToString(location);
+            XmlAttribute timeAttrib = xmlDoc.CreateAttribute("Time");
+            timeAttrib.Value = time.ToString(System.Globalization.CultureInfo.InvariantCulture);
             // Width and Height are appended before the other attributes, so they come first in the
             // written element.
             if (width != null) {
-                XmlAttribute att5 = xmlDoc.CreateAttribute("Width");
-                att5.Value = width.ToString();
-                node.Attributes.Append(att5);
+                XmlAttribute widthAttrib = xmlDoc.CreateAttribute("Width");
+                widthAttrib.Value = width.ToString();
+                node.Attributes.Append(widthAttrib);
             }
             if (height != null) {
-                XmlAttribute att6 = xmlDoc.CreateAttribute("Height");
-                att6.Value = height.ToString();
-                node.Attributes.Append(att6);
+                XmlAttribute heightAttrib = xmlDoc.CreateAttribute("Height");
+                heightAttrib.Value = height.ToString();
+                node.Attributes.Append(heightAttrib);
             }
-            node.Attributes.Append(att1);
-            node.Attributes.Append(att2);
-            node.Attributes.Append(att3);
-            node.Attributes.Append(att4);
+            node.Attributes.Append(spriteAttrib);
+            node.Attributes.Append(soundAttrib);
+            node.Attributes.Append(locationAttrib);
+            node.Attributes.Append(timeAttrib);
             return node;
         }
     }

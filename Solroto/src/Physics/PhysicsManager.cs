@@ -692,15 +692,15 @@ namespace Solroto.Physics
 		public IList<T> Gather<T> ( BoundingSphere sphere) where T : class
 		{
 			cachedSphere.xnaSphere = sphere;
-			var ss = GetCollisions( cachedSphere );
+			var collisions = GetCollisions( cachedSphere );
 
 			List<T> ret = new List<T> ();
 
-			for( int i = 0; i < ss.Count; ++i )
+			for( int i = 0; i < collisions.Count; ++i )
 			{
-				T dd = ss[i] as T;
-				if(dd != null)
-					ret.Add( dd );
+				T match = collisions[i] as T;
+				if(match != null)
+					ret.Add( match );
 			}
 
 			return ret.AsReadOnly();
@@ -738,9 +738,7 @@ namespace Solroto.Physics
 		public IList<ICollidable> Gather( BoundingSphere sphere)
 		{
 			cachedSphere.xnaSphere = sphere;
-			var ss = GetCollisions( cachedSphere );
-
-			return ss;
+			return GetCollisions( cachedSphere );
 
 		}
 
@@ -757,9 +755,9 @@ namespace Solroto.Physics
 			List<T> found = new List<T>();
 			for( int i = 0; i < collidables.Count; ++i)
 			{
-				T dd = collidables[i] as T;
-				if(dd != null)
-					found.Add( dd );
+				T match = collidables[i] as T;
+				if(match != null)
+					found.Add( match );
 			}
 			return found.AsReadOnly();
 		}
