@@ -18,8 +18,8 @@ namespace Solroto.Gameplay
 		const float height = 1f;
 
 		GameState gameState;
-		IList<Enemy> things1;
-		IList<Rock> things2;
+		IList<Enemy> enemies;
+		IList<Rock> rocks;
 
 		readonly float dir;
 		Texture2D wind;
@@ -128,10 +128,10 @@ namespace Solroto.Gameplay
 		/// </summary>
 		void blast()
 		{
-			things1 = gameState.GatherObjects<Enemy>();
-			for ( int i = 0; i < things1.Count; i++ )
+			enemies = gameState.GatherObjects<Enemy>();
+			for ( int i = 0; i < enemies.Count; i++ )
 			{
-				IVelocity thing = things1[i];
+				IVelocity thing = enemies[i];
 				if ( thing != null )
 				{
 					Vector3 velocity = thing.Velocity;
@@ -139,10 +139,10 @@ namespace Solroto.Gameplay
 					thing.Velocity = velocity;
 				}
 			}
-			things2 = gameState.GatherObjects<Rock>();
-			for ( int i = 0; i < things2.Count; i++ )
+			rocks = gameState.GatherObjects<Rock>();
+			for ( int i = 0; i < rocks.Count; i++ )
 			{
-				IVelocity thing = things2[i];
+				IVelocity thing = rocks[i];
 				if ( thing != null )
 				{
 					Vector3 velocity = thing.Velocity;
